@@ -45,9 +45,9 @@ public static class Player
         return 0;
     }
 
-    private static void Frames(int n)
+    private static void Frames(int n, Action events = null)
     {
-        for (int i = 0; i < n && !Application.quitRequested; i++) Engine.Frame(() => GUI.drawn.Clear());
+        for (int i = 0; i < n && !Application.quitRequested; i++) Engine.Frame(i == 0 && events != null ? () => Invoke(events) : (Action)null, () => GUI.drawn.Clear());
     }
 
     private static void Run(string line)
@@ -59,9 +59,9 @@ public static class Player
         {
             case "click":
                 Button b = Control<Button>(rest);
-                if (b.interactable) Invoke(() => b.onClick.Invoke());
+                if (b.interactable) Frames(1, () => b.onClick.Invoke());
                 else Console.Error.WriteLine("Button " + b.name + " is not interactable");
-                break;
+                return;
             case "key":
                 KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), rest);
                 Input.Press(key);
@@ -69,24 +69,27 @@ public static class Player
                 Input.Release(key);
                 return;
             case "slider":
-                Control<Slider>(a[0]).value = float.Parse(a[1], CultureInfo.InvariantCulture);
-                break;
+                Slider slider = Control<Slider>(a[0]);
+                Frames(1, () => slider.value = float.Parse(a[1], CultureInfo.InvariantCulture));
+                return;
             case "toggle":
-                Control<Toggle>(a[0]).isOn = a[1] == "on";
-                break;
+                Toggle toggle = Control<Toggle>(a[0]);
+                Frames(1, () => toggle.isOn = a[1] == "on");
+                return;
             case "dropdown":
                 Dropdown d = Control<Dropdown>(a[0]);
                 string option = rest.Substring(a[0].Length).Trim();
                 int index;
-                d.value = int.TryParse(option, out index) ? index : d.options.FindIndex(o => o.text == option);
-                break;
+                Frames(1, () => d.value = int.TryParse(option, out index) ? index : d.options.FindIndex(o => o.text == option));
+                return;
             case "input":
                 InputField f = Control<InputField>(a[0]);
-                f.text = rest.Substring(a[0].Length).Trim();
-                break;
+                Frames(1, () => f.text = rest.Substring(a[0].Length).Trim());
+                return;
             case "gui":
                 GUI.click = rest;
-                break;
+                Frames(1);
+                return;
             case "clickobj":
                 Input.mousePosition = ScreenPoint(rest);
                 Input.Press(KeyCode.Mouse0);
@@ -119,7 +122,6 @@ public static class Player
                 Console.Error.WriteLine(Help);
                 return;
         }
-        Frames(1);
     }
 
     private static void Invoke(Action action)
