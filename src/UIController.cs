@@ -201,9 +201,6 @@ public class UIController : MonoBehaviour
         // updated here.
         new GameObject("Playground_Objects");
 
-        //then setup starting point again
-        playgroundInterfacesCoordinates.SetupStartingPoint();
-
         //reset object Counter
         positioningController.ResetObjectCounter();
 
@@ -222,6 +219,9 @@ public class UIController : MonoBehaviour
         catch(Exception e) {
             Debug.LogError(e);
         }
+
+        //then setup starting point again, after the old interfaces are gone, so its marker stays
+        playgroundInterfacesCoordinates.SetupStartingPoint();
     }
 
     /// <summary>
