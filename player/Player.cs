@@ -42,6 +42,8 @@ public static class Player
                 Console.Error.WriteLine("Exception: " + e);
             }
         }
+        // As the engine does when the player closes: every object is destroyed (OnDestroy runs).
+        foreach (GameObject go in Engine.AllObjects().Where(g => g.transform.parent == null)) UnityEngine.Object.DestroyImmediate(go);
         return 0;
     }
 

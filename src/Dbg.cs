@@ -83,7 +83,7 @@ using UnityEngine.UI;
             }
         }
 
-        void OnDestory()
+        void OnDestroy()
         {
             if (Config.GetConfig().logErrors && this.OutputStream != null)
             {
