@@ -262,21 +262,6 @@ public sealed class ES2_float : ES2Type
     }
 }
 
-public sealed class ES2_bool : ES2Type
-{
-    public ES2_bool() : base(typeof(bool)) { }
-
-    public override void Write(object data, ES2Writer writer)
-    {
-        writer.writer.Write((bool)data);
-    }
-
-    public override object Read(ES2Reader reader)
-    {
-        return reader.reader.ReadBoolean();
-    }
-}
-
 public sealed class ES2_string : ES2Type
 {
     public ES2_string() : base(typeof(string)) { }
