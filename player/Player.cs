@@ -99,8 +99,9 @@ public static class Player
                 Input.Release(KeyCode.Mouse0);
                 return;
             case "drag":
-                Vector3 start = ScreenPoint(a[0]);
-                Vector3 end = start + new Vector3(float.Parse(a[1], CultureInfo.InvariantCulture), float.Parse(a[2], CultureInfo.InvariantCulture), 0);
+                int n = a.Length;
+                Vector3 start = ScreenPoint(string.Join(" ", a, 0, n - 2));
+                Vector3 end = start + new Vector3(float.Parse(a[n - 2], CultureInfo.InvariantCulture), float.Parse(a[n - 1], CultureInfo.InvariantCulture), 0);
                 Input.mousePosition = start;
                 Input.Press(KeyCode.Mouse0);
                 for (int i = 1; i <= 10; i++)

@@ -225,7 +225,7 @@ public static class Scene
         pc.rotateButton = Btn("rotateButton", "Drehen", positioning).gameObject;
         pc.changeSwitchButton = Btn("changeSwitchButton", "Weiche umstellen", positioning).gameObject;
         pc.deleteButton = Btn("deleteButton", "Löschen", positioning).gameObject;
-        Transform speedPanel = Panel("speedSliderPanel", positioning);
+        Transform speedPanel = Panel("speedSliderPanel", positioning, false);
         pc.speedSliderPanel = speedPanel.gameObject;
         pc.boostSlider = Sld("boostSlider", speedPanel, -2, 2, false, 0);
         pc.setSpeedButton = Btn("setSpeedButton", "Stärke setzen", speedPanel).gameObject;
