@@ -204,6 +204,7 @@ public static class Player
                 s.AppendFormat("{0}: {1}\n", prefix, go.GetComponent<Text>().text.Replace("\n", "\\n"));
             }
             else if (image != null && image.sprite != null) s.AppendFormat("image {0}{1}\n", go.name, state);
+            else if (image != null) s.AppendFormat("image {0} color {1}\n", go.name, ColorText(image.color));
         }
         foreach (string label in GUI.drawn) s.AppendFormat("gui \"{0}\"\n", label);
         Camera main = Camera.main;

@@ -68,13 +68,13 @@ public class ColorPickerController : MonoBehaviour
 
         // Assigning slider values fires the listeners above, which overwrite activeColor channel
         // by channel before it is set to c below.
-        sliderR.value = c.r;
+        sliderR.value = c.r / 255f;
         Debug.Log(c.r);
-        sliderG.value = c.g;
+        sliderG.value = c.g / 255f;
         Debug.Log(c.g);
-        sliderB.value = c.b;
+        sliderB.value = c.b / 255f;
         Debug.Log(c.b);
-        sliderA.value = c.a;
+        sliderA.value = c.a / 255f;
         Debug.Log(c.a);
 
         activeColor = c;

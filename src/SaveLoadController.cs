@@ -212,20 +212,22 @@ public class SaveLoadController : MonoBehaviour
             // nothing is saved and the panel stays open.
             if (!saveInput.text.IsNullOrEmpty())
             {
-                Save(saveInput.text);
+                // Closed first: the state switch clears the message field, which Save then fills.
                 Close(false);
+                Save(saveInput.text);
             }
             else if (saveDropdown.value != 0)
             {
-                Save(saveDropdown.options[saveDropdown.value].text);
                 Close(false);
+                Save(saveDropdown.options[saveDropdown.value].text);
             }
         });
 
         load.onClick.AddListener(() =>
         {
-            Load(loadDropdown.options[loadDropdown.value].text);
+            // Closed first, so the state switch does not clear the message Load sets.
             Close(true);
+            Load(loadDropdown.options[loadDropdown.value].text);
         });
 
         saveInput.onValueChanged.AddListener((value) =>

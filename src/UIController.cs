@@ -207,13 +207,13 @@ public class UIController : MonoBehaviour
         //then Destroy all interfaces
         try
         {
-            // Destroy only takes effect at the end of the frame, so these interfaces still exist
-            // for the rest of this frame. FindGameObjectsWithTag also throws if the "Interface"
-            // tag is not defined, and that exception is the one logged below.
+            // Destroyed immediately, so the start marker set up below is the only "Interface_0"
+            // that SetupStartingPoint finds by name. FindGameObjectsWithTag also throws if the
+            // "Interface" tag is not defined, and that exception is the one logged below.
             GameObject[] interfaces = GameObject.FindGameObjectsWithTag("Interface");
             foreach (var i in interfaces)
             {
-                Destroy(i);
+                DestroyImmediate(i);
             }
         }
         catch(Exception e) {
