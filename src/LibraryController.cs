@@ -232,6 +232,11 @@ public class LibraryController : MonoBehaviour
             WriteLibraryJson();
             CreateLibraryButton(go.transform);
         }
+        else
+        {
+            // The refused part's hidden template must not stay behind under its number.
+            DestroyImmediate(go);
+        }
 
         if (errorString.Count() > 0)
         {
