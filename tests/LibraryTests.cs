@@ -151,9 +151,10 @@ public class LibraryTests
         Box(Path.Combine(parts, "01_Kurz.obj"), 40, 20);
         Box(Path.Combine(parts, "001_Doppelt.obj"), 40, 20);
         Box(Path.Combine(parts, "abc_Schmal.obj"), 40, 15);
+        Box(Path.Combine(parts, "030_Eng.obj"), 40, 15);
         string screen = game.Run("click buttonSettings", "click Bibliothek", "click Hinzufügen", "gui parts/", "gui 01_Kurz.obj", "screen", "click OK",
             "click Hinzufügen", "gui 001_Doppelt.obj", "screen", "click OK", "click Hinzufügen", "gui abc_Schmal.obj", "screen", "click OK",
-            "click Hinzufügen", "gui Abbrechen", "frames 1", "screen");
+            "click Hinzufügen", "gui 030_Eng.obj", "click OK", "click Hinzufügen", "gui Abbrechen", "frames 1", "screen");
         string[] s = Screens(game);
         string digits = "- Ungültige Objektnummer. Muss dreistellig und aus Nummern bestehen.", used = "- Objektnummer schon vorhanden",
             number = "- Ungültige Objektnummer\\n", faces = "- Objekt hat weniger als 2 Schnittstellen";
@@ -170,7 +171,13 @@ public class LibraryTests
         Assert.DoesNotContain("error:", screen);
         Assert.DoesNotContain("gui ", screen);
         Assert.Contains("dropdown componentDropdown = 0 [001 - normal Strecke | 002 - lange Strecke]", screen);
-        foreach (string name in new[] { "Kurz", "Doppelt", "Schmal" })
+        // A refused part leaves nothing behind: its number can be imported again.
+        Box(Path.Combine(parts, "030_Gut.obj"), 40, 20);
+        screen = game.Run("click buttonSettings", "click Bibliothek", "click Hinzufügen", "gui parts/", "gui 030_Gut.obj", "click Schliessen",
+            "click Schliessen", "click Neue Bahn", "screen");
+        Assert.Single(screen.Split('\n'), l => l.Contains("\"Gut\""));
+        Assert.DoesNotContain("Exception", game.Log);
+        foreach (string name in new[] { "Kurz", "Doppelt", "Schmal", "Eng" })
         {
             Assert.DoesNotContain(name, Library(game));
             Assert.Empty(Directory.GetFiles(Path.Combine(game.Assets, "Import"), "*" + name + "*"));
