@@ -55,6 +55,12 @@ public class Game
         return last < 0 ? Output : Output.Substring(last);
     }
 
+    /// <summary>Every screen the last run printed, in order.</summary>
+    public string[] Screens
+    {
+        get { return Output.Split(new[] { "--- screen ---" }, StringSplitOptions.None).Skip(1).ToArray(); }
+    }
+
     /// <summary>The screen line of a 3D object, or null.</summary>
     public static string Object(string screen, string name)
     {

@@ -10,12 +10,6 @@ public class LibraryTests
     // A 1 x 1 PNG, the preview image beside a part.
     private static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4//8/AAX+Av4N70a4AAAAAElFTkSuQmCC");
 
-    /// <summary>Every screen the last run printed, in order.</summary>
-    private static string[] Screens(Game game)
-    {
-        return game.Output.Split(new[] { "--- screen ---" }, StringSplitOptions.None).Skip(1).ToArray();
-    }
-
     private static string Library(Game game) { return File.ReadAllText(Path.Combine(game.Assets, "library.json")); }
 
     /// <summary>x of the first position on a screen line ("... at (x, y, z) ...").</summary>
@@ -38,7 +32,7 @@ public class LibraryTests
     {
         Game game = new Game();
         game.Run("click buttonNew", "click 2", "screen", "key Alpha5", "screen", "slider cameraHeightSlider 20", "screen", "key Alpha1", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains("camera cameraCornerTwo at (-15, 60, 30)", s[0]);
         Assert.Contains("image cameraPositionOverview [cameraPosition2]", s[0]);
         Assert.Contains("camera cameraTop at (25, 111.85, 5.01)", s[1]);
@@ -54,7 +48,7 @@ public class LibraryTests
     {
         Game game = new Game();
         game.Run("click buttonNew", "click Spezialteile", "click Winkelelement", "key Alpha3", "screen", "click Abbrechen", "key Alpha3", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains("camera cameraCornerFour", s[0]);
         Assert.Contains("camera cameraCornerThree", s[1]);
     }
@@ -66,7 +60,7 @@ public class LibraryTests
         string screen = game.Run("click buttonNew", "click normal Strecke", "click Spezialteile", "click V-Wandler", "click Standartteile",
             "click normal Strecke", "key Space", "screen", "frames 100", "screen", "frames 10", "screen", "frames 130", "screen", "frames 10", "screen",
             "key Escape", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.DoesNotContain("object Interface_", s[0]);
         Assert.Null(Game.Object(s[0], "Cube"));
         Assert.Contains("button stopAnimation", s[0]);
@@ -85,7 +79,7 @@ public class LibraryTests
         Game game = new Game();
         string screen = game.Run("click buttonSettings", "toggle animationCamera on", "click saveBtn", "click Ja", "click buttonNew",
             "click normal Strecke", "click 3", "click Start", "frames 20", "screen", "click Stop", "screen");
-        string running = Screens(game)[0];
+        string running = game.Screens[0];
         string camera = running.Split('\n').First(l => l.StartsWith("camera "));
         Assert.StartsWith("camera cameraBall at", camera);
         Assert.InRange(X(camera), BallX(running) - 5.1f, BallX(running) - 4.9f);
@@ -107,7 +101,7 @@ public class LibraryTests
 
         // The archive is read back from library.json at the next start.
         screen = game.Run("click buttonSettings", "click Archiv", "screen", "click Wieder aufnehmen", "screen");
-        Assert.Contains("dropdown archivDropdown = 0 [002 - lange Strecke]", Screens(game)[0]);
+        Assert.Contains("dropdown archivDropdown = 0 [002 - lange Strecke]", game.Screens[0]);
         Assert.Contains("button deleteArchivButton \"Löschen\" (disabled)", screen);
         Assert.Contains("\"archivedObjects\":[]", Library(game));
         Assert.Contains("\"objectNumber\":2,", Library(game));
@@ -130,7 +124,7 @@ public class LibraryTests
         File.WriteAllBytes(Path.Combine(parts, "020_Kurze_Strecke.png"), Png);
         string screen = game.Run("click buttonSettings", "click Bibliothek", "click Hinzufügen", "frames 1", "screen", "gui parts/", "frames 1", "screen",
             "gui 020_Kurze_Strecke.obj", "screen", "click closeButton", "click closeBtn", "click buttonNew", "click LibraryButton(Clone) 3", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains("gui \"parts/\"", s[0]);
         Assert.Contains("gui \"Abbrechen\"", s[0]);
         Assert.Contains("gui \"020_Kurze_Strecke.obj\"", s[1]);
@@ -155,7 +149,7 @@ public class LibraryTests
         string screen = game.Run("click buttonSettings", "click Bibliothek", "click Hinzufügen", "gui parts/", "gui 01_Kurz.obj", "screen", "click OK",
             "click Hinzufügen", "gui 001_Doppelt.obj", "screen", "click OK", "click Hinzufügen", "gui abc_Schmal.obj", "screen", "click OK",
             "click Hinzufügen", "gui 030_Eng.obj", "click OK", "click Hinzufügen", "gui Abbrechen", "frames 1", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         string digits = "- Ungültige Objektnummer. Muss dreistellig und aus Nummern bestehen.", used = "- Objektnummer schon vorhanden",
             number = "- Ungültige Objektnummer\\n", faces = "- Objekt hat weniger als 2 Schnittstellen";
         // "01" is not three digits, and as a number it is 1, which is in use.
@@ -222,7 +216,7 @@ public class LibraryTests
         Game game = new Game();
         string screen = game.Run("click buttonNew", "click Spezialteile", "screen", "key Tab", "screen", "click Vertikal", "dropdown verticalDropdown Spezialteile",
             "screen", "key Tab", "click buttonOpenMenu", "click buttonResume", "screen", "click Horizontal", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains("button specialButton \"Spezialteile\" [selected]", s[0]);
         Assert.Contains("\"V-Wandler\"", s[0]);
         Assert.DoesNotContain("\"normal Strecke\"", s[0]);

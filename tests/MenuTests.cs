@@ -12,11 +12,6 @@ public class MenuTests
     private const string Dialog = "text textPanel: Sie haben möglicherweise Änderungen gemacht. Möchten Sie diese speichern?";
     private static readonly string[] Changed = { "click buttonNew", "click normal Strecke", "click buttonOpenMenu" };
 
-    private static string[] Screens(Game game)
-    {
-        return game.Output.Split(new[] { "--- screen ---" }, StringSplitOptions.None).Skip(1).ToArray();
-    }
-
     private static string Objects(string screen)
     {
         return string.Join("\n", screen.Split('\n').Where(l => l.StartsWith("object ")).ToArray());
@@ -50,8 +45,8 @@ public class MenuTests
         // a second new: the start marker set up again must be the one that is selected and can be clicked
         string s = game.Run("click buttonNew", "click buttonOpenMenu", "click buttonNew", "screen", "clickobj Interface_0",
             "click normal Strecke", "screen");
-        Assert.Equal("object Interface_0 at (11.05, 50.6, 5) rot (0, 90, 0) color (0, 1, 0, 1)", Objects(Screens(game)[0]));
-        Assert.Contains("button LibraryButton(Clone) \"normal Strecke\"", Screens(game)[0]);
+        Assert.Equal("object Interface_0 at (11.05, 50.6, 5) rot (0, 90, 0) color (0, 1, 0, 1)", Objects(game.Screens[0]));
+        Assert.Contains("button LibraryButton(Clone) \"normal Strecke\"", game.Screens[0]);
         Assert.StartsWith("object normal Strecke_1 at (14.05, 50.6, 5)", Objects(s));
         Assert.DoesNotContain("error:", s);
 
@@ -69,7 +64,7 @@ public class MenuTests
         // yes: save screen; once saved, new asks no more
         game.Run(With(Changed, "click buttonNew", "screen", "click buttonConfirm", "screen", "input saveInput a", "click save",
             "click buttonNew", "screen"));
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains(Dialog, s[0]);
         Assert.Contains("button abortButton \"Abbrechen\"", s[0]);
         Assert.Contains("dropdown saveDropdown = 0 [Neu ...]", s[1]);
@@ -91,7 +86,7 @@ public class MenuTests
         game.Run(With(Changed, "click buttonSave", "input saveInput erste", "screen", "click save", "screen",
             "click buttonResume", "click lange Strecke", "click buttonOpenMenu", "click buttonSave", "dropdown saveDropdown erste",
             "screen", "click save", "screen"));
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains("button save \"Speichern\"\n", s[0]);
         Assert.Contains("message: Deine Bahn wurde unter erste.txt gespeichert.", s[1]);
         Assert.Contains("dropdown saveDropdown = 1 [Neu ... | erste]", s[2]);
@@ -109,7 +104,7 @@ public class MenuTests
         Game game = new Game();
         game.Run(With(Changed, "click buttonSave", "input saveInput a/b", "screen", "click save", "input saveInput ab", "screen",
             "input saveInput", "screen"));
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains("button save \"Speichern\" (disabled)", s[0]);
         Assert.Contains("Button save is not interactable", game.Log);
         Assert.Contains("button save \"Speichern\"\n", s[1]);
@@ -128,7 +123,7 @@ public class MenuTests
             "click buttonOpenMenu", "click buttonLoad", "click load", "screen", "clickobj V-Wandler_2", "screen", "click abortButton",
             "clickobj normal Strecke_5", "screen", "click abortButton",
             "clickobj normal Strecke_7", "click deleteButton", "click buttonConfirm", "screen", "click normal Strecke", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Equal("object Interface_0 at (11.05, 50.6, 5) rot (0, 90, 0) color (0, 1, 0, 1)", Objects(s[1]));
         Assert.Equal(Objects(s[0]), Objects(s[2]));
         Assert.Contains("message: Die Bahn bahn wurde geladen.", s[2]);
@@ -150,7 +145,7 @@ public class MenuTests
         game.Run(With(Changed, "click buttonSave", "input saveInput a", "click save", "click buttonSave", "input saveInput b",
             "click save", "click buttonLoad", "click deleteSaveGameButton", "screen", "click buttonAbort", "screen",
             "click deleteSaveGameButton", "click buttonConfirm", "screen"));
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains("text textPanel: Wollen Sie diesen Spielstand wirklich Löschen?", s[0]);
         Assert.DoesNotContain("loadDropdown", s[0]);
         Assert.Contains("dropdown loadDropdown = 0 [a | b]", s[1]);
@@ -166,7 +161,7 @@ public class MenuTests
         game.Run("click buttonSettings", "screen", "slider standartBoost -1", "toggle showBuffer off", "toggle logErrors on",
             "click saveBtn", "click buttonAbort", "screen", "click saveBtn", "click buttonConfirm", "screen",
             "click buttonSettings", "key Escape", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains("slider standartBoost = 1.25\ntext boosterValue: 1.25", s[0]);
         Assert.Contains("toggle showBuffer \"Puffer anzeigen\" on", s[0]);
         Assert.Contains("toggle logErrors \"Fehler protokollieren\" off", s[0]);
@@ -187,7 +182,7 @@ public class MenuTests
         Game game = new Game();
         game.Run("click buttonSettings", "click btnColorSpeedChanger", "screen", "slider sliderB 0.5", "screen", "click btnUse",
             "screen", "click btnColorStandard", "screen", "click btnAbort", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains("slider sliderR = 1\n", s[0]);
         Assert.Contains("slider sliderG = 0.65", s[0]);
         Assert.Contains("image imageValue color (1, 0.65, 0, 1)", s[0]);
@@ -204,7 +199,7 @@ public class MenuTests
         Game game = new Game();
         string s = game.Run("click buttonHelp", "screen", "click fullHelpButton", "click ownElementsButton", "toggle startHelp on",
             "click closeButton", "screen");
-        Assert.Contains("toggle startHelp \"Hilfe beim Start anzeigen\" off", Screens(game)[0]);
+        Assert.Contains("toggle startHelp \"Hilfe beim Start anzeigen\" off", game.Screens[0]);
         string help = Path.Combine(game.Assets, "Help");
         Assert.Contains("OpenURL: " + Path.Combine(help, "Weiterentwicklungshandbuch.pdf"), game.Output);
         Assert.Contains("OpenURL: " + Path.Combine(help, "Bahnkomponentenentwicklung.pdf"), game.Output);
@@ -223,8 +218,8 @@ public class MenuTests
         Directory.CreateDirectory(Saves(game));
         File.WriteAllText(Saves(game, "kaputt.txt"), "kein Spielstand");
         game.Run("click buttonLoad", "click load", "screen", "click ErrorOkButton", "screen");
-        Assert.Contains("error: Es ist ein Fehler aufgetreten.", Screens(game)[0]);
-        Assert.DoesNotContain("error:", Screens(game)[1]);
+        Assert.Contains("error: Es ist ein Fehler aufgetreten.", game.Screens[0]);
+        Assert.DoesNotContain("error:", game.Screens[1]);
         string[] left = Directory.GetFiles(logs).Select(Path.GetFileName).OrderBy(n => n).ToArray();
         Assert.Equal(5, left.Length);
         Assert.Equal(new[] { "log_20200104_000000.txt", "log_20200105_000000.txt", "log_20200106_000000.txt" }, left.Skip(1).Take(3));
@@ -247,7 +242,7 @@ public class MenuTests
         Assert.DoesNotContain("--- screen ---", game.Output);
         game.Run(With(Changed, "click buttonExit", "screen", "click buttonConfirm", "screen", "click closeSave", "click buttonExit",
             "click buttonAbort", "screen"));
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Equal(2, s.Length);
         Assert.Contains(Dialog, s[0]);
         Assert.Contains("dropdown saveDropdown = 0 [Neu ...]", s[1]);

@@ -20,12 +20,6 @@ public class PlaygroundTests
         return line;
     }
 
-    /// <summary>Every screen printed in the run, in order.</summary>
-    private static string[] Screens(Game game)
-    {
-        return game.Output.Split(new[] { "--- screen ---" }, StringSplitOptions.None).Skip(1).ToArray();
-    }
-
     private static float[] Pos(string line)
     {
         string at = line.Substring(line.IndexOf(" at (") + 5);
@@ -60,7 +54,7 @@ public class PlaygroundTests
         game.Run("click buttonNew", "click Spezialteile", "click Weiche", "clickobj Interface_3", "screen",
             "click Standartteile", "click normal Strecke", "key RightArrow", "screen", "key LeftArrow", "screen",
             "key RightArrow", "click normal Strecke", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains(Selected, Obj(s[0], "Interface_3"));
         Assert.Contains(Unselected, Obj(s[0], "Interface_5"));
         Assert.Contains("at (22.05, 50.6, 2)", Obj(s[1], "normal Strecke_2"));
@@ -78,7 +72,7 @@ public class PlaygroundTests
         Game game = new Game();
         game.Run("click buttonNew", "click Spezialteile", "click Winkelelement", "screen", "slider angleSlider 45",
             "slider picesSlider 2", "click Fertig", "screen", "clickobj normal Strecke_4", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains("slider angleSlider = 0", s[0]);
         Assert.Contains("at (10.05, 50, 4)", Obj(s[0], "Kupplung_1"));
         Assert.Contains("at (15.05, 50.6, 5) rot (0, 0, 90)", Obj(s[0], "normal Strecke_2"));
@@ -102,7 +96,7 @@ public class PlaygroundTests
         Game game = new Game();
         game.Run("click buttonNew", "click Spezialteile", "click Weiche", "click Winkelelement", "clickobj Interface_3",
             "slider picesSlider 2", "slider picesSlider 1", "screen", "key Escape", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         // a marker click does not change the selection while the angle element is built
         Assert.Contains(Unselected, Obj(s[0], "Interface_3"));
         Assert.NotNull(Obj(s[0], "normal Strecke_3"));
@@ -121,7 +115,7 @@ public class PlaygroundTests
         Game game = new Game();
         game.Run("click buttonNew", "click normal Strecke", "click normal Strecke", "clickobj normal Strecke_2", "screen",
             "click Löschen", "screen", "click Ja", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.EndsWith("outlined", Obj(s[0], "normal Strecke_2"));
         Assert.DoesNotContain("outlined", Obj(s[0], "normal Strecke_1"));
         Assert.Contains("button deleteButton \"Löschen\"", s[0]);
@@ -144,7 +138,7 @@ public class PlaygroundTests
         game.Run("click buttonNew", "click normal Strecke", "click Spezialteile", "click Winkelelement",
             "slider angleSlider 45", "click Fertig", "clickobj normal Strecke_1", "screen", "key Escape", "screen",
             "clickobj Kupplung_5", "key Delete", "click Nein", "screen", "key Delete", "click Ja", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         // between the start and the connector: two neighbours, so no delete
         Assert.EndsWith("outlined", Obj(s[0], "normal Strecke_1"));
         Assert.DoesNotContain("deleteButton", s[0]);
@@ -167,7 +161,7 @@ public class PlaygroundTests
         game.Run("click buttonNew", "click Spezialteile", "click Weiche", "clickobj Interface_3", "click Weiche",
             "clickobj Interface_5", "click Standartteile", "click normal Strecke", "frames 1", "screen",
             "clickobj Weiche_2", "click Weiche umstellen", "frames 1", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         // left switch on the lower out (z -2 .. 3) and a straight part on the upper out (z 4 .. 6): a gap
         Assert.DoesNotContain("color (1, 0, 0", s[0]);
         // the right mesh's second out runs to +z (z 1 .. 6), into the straight part
@@ -187,7 +181,7 @@ public class PlaygroundTests
             .Replace("\"standardBoost\": 0.5", "\"standardBoost\": 1.25"));
         game.Run("click buttonNew", "click Spezialteile", "click V-Wandler", "clickobj V-Wandler_1", "screen",
             "slider boostSlider 1.5", "screen", "click setSpeedButton", "screen", "click Schliessen", "clickobj V-Wandler_1", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Null(Game.Object(s[0], "Cube"));
         Assert.Contains("slider boostSlider = 1.25", s[0]);
         Assert.Contains("button setSpeedButton \"Stärke setzen\" (disabled)", s[0]);
@@ -206,7 +200,7 @@ public class PlaygroundTests
             "click Verschieben", "click Ja", "screen", "drag normal Strecke_2 100 0", "click Positionieren", "screen",
             "clickobj normal Strecke_2", "click Verschieben", "click Ja", "drag normal Strecke_2 0 80", "screen",
             "click Abbrechen", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         Assert.Contains("button positioningButton \"Positionieren\"", s[0]);
         Assert.Contains("button abortButton \"Abbrechen\"", s[0]);
         Assert.Equal(0, Markers(s[0]));
@@ -228,7 +222,7 @@ public class PlaygroundTests
         Game game = new Game();
         game.Run("click buttonNew", "click Spezialteile", "click Weiche", "clickobj Interface_3", "click Weiche",
             "clickobj Interface_5", "click Weiche", "frames 1", "screen", "click Letztes Teil löschen", "screen");
-        string[] s = Screens(game);
+        string[] s = game.Screens;
         // the third switch's lower out (z 1 .. 6) runs into the second switch (z -2 .. 3)
         Assert.Contains(Red, Obj(s[0], "Weiche_3"));
         Assert.Contains(Red, Obj(s[0], "Weiche_2"));
