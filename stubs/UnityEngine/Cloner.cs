@@ -31,7 +31,6 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(src.name);
             go.tag = src.tag;
-            go.layer = src.layer;
             go.active = src.activeSelf;
             if (parent != null) go.transform.SetParent(parent, false);
             go.transform.localPosition = src.transform.localPosition;

@@ -31,7 +31,6 @@ namespace UnityEngine
         public static void Release(KeyCode key) { held.Remove(key); }
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
         public static bool GetMouseButton(int button) { return held.Contains(KeyCode.Mouse0 + button); }
 
@@ -50,16 +49,13 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime = 0.02f;
-        public static float time;
         public static int frameCount;
     }
 
     public static class Debug
     {
         public static void Log(object message) { Console.Error.WriteLine(message); }
-        public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogException(Exception e) { Console.Error.WriteLine(e); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
 
@@ -102,10 +98,6 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, settings); }
         public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj, settings); }
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
-        }
     }
 
     /// <summary>Immediate-mode buttons: a button returns true in the pass in which the host clicks its label.</summary>
@@ -121,6 +113,5 @@ namespace UnityEngine
             click = null;
             return true;
         }
-        public static void Label(Rect position, string text) { }
     }
 }

@@ -112,7 +112,6 @@ namespace UnityEngine
                 default: velocity += force; break;
             }
         }
-        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
     }
 
     public class Collision
@@ -120,7 +119,6 @@ namespace UnityEngine
         public GameObject gameObject;
         public Collider collider;
         public Rigidbody rigidbody;
-        public Transform transform { get { return gameObject.transform; } }
     }
 
     public struct RaycastHit
@@ -128,7 +126,6 @@ namespace UnityEngine
         public Collider collider;
         public Vector3 point;
         public float distance;
-        public Transform transform { get { return collider.transform; } }
     }
 
     public static class Physics
@@ -164,10 +161,6 @@ namespace UnityEngine
                 }
             }
             return hit.collider != null;
-        }
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance)
-        {
-            return Raycast(ray, out hit) && hit.distance <= maxDistance;
         }
 
         /// <summary>A destroyed or removed collider leaves its pairs without an exit message, as in the engine.</summary>

@@ -19,7 +19,6 @@ namespace UnityEngine
             get { return (Vector3[])verts.Clone(); }
             set { verts = (Vector3[])value.Clone(); RecalculateBounds(); }
         }
-        public int vertexCount { get { return verts.Length; } }
 
         public void RecalculateBounds()
         {
@@ -29,7 +28,6 @@ namespace UnityEngine
             bounds = b;
         }
         public void RecalculateNormals() { normals = new Vector3[verts.Length]; }
-        public void Clear() { verts = new Vector3[0]; triangles = new int[0]; bounds = new Bounds(); }
 
         internal Mesh Copy()
         {
@@ -71,7 +69,6 @@ namespace UnityEngine
                 }
                 return ownMesh;
             }
-            set { sharedMesh = value; ownMesh = value; }
         }
     }
 
@@ -92,7 +89,6 @@ namespace UnityEngine
     {
         public Material sharedMaterial;
         private Material ownMaterial;
-        public bool enabled = true;
 
         /// <summary>The renderer's own copy of its material, made on first access.</summary>
         public Material material
