@@ -73,9 +73,7 @@ using UnityEngine.UI;
                     // the files newest first.
                     var sortedFiles = files.OrderByDescending(x => x).ToList();
                     string dataPath = Directory.GetParent(Application.dataPath).ToString();
-                    // The loop stops before the last entry, so the oldest file in that order is
-                    // never deleted.
-                    for (int i = maxNoOfLogFiles - 1; i < sortedFiles.Count - 1; i++)
+                    for (int i = maxNoOfLogFiles - 1; i < sortedFiles.Count; i++)
                     {
                         File.Delete(Path.GetFullPath(Path.Combine(dataPath, sortedFiles[i])));
                     }

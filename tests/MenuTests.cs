@@ -221,10 +221,10 @@ public class MenuTests
         Assert.Contains("error: Es ist ein Fehler aufgetreten.", game.Screens[0]);
         Assert.DoesNotContain("error:", game.Screens[1]);
         string[] left = Directory.GetFiles(logs).Select(Path.GetFileName).OrderBy(n => n).ToArray();
-        Assert.Equal(5, left.Length);
-        Assert.Equal(new[] { "log_20200104_000000.txt", "log_20200105_000000.txt", "log_20200106_000000.txt" }, left.Skip(1).Take(3));
-        Assert.Matches(@"^log_\d{8}_\d{6}\.txt$", left[4]);
-        Assert.Contains("SaveLoadController.Load", File.ReadAllText(Path.Combine(logs, left[4])));
+        Assert.Equal(4, left.Length);
+        Assert.Equal(new[] { "log_20200104_000000.txt", "log_20200105_000000.txt", "log_20200106_000000.txt" }, left.Take(3));
+        Assert.Matches(@"^log_\d{8}_\d{6}\.txt$", left[3]);
+        Assert.Contains("SaveLoadController.Load", File.ReadAllText(Path.Combine(logs, left[3])));
 
         // without logErrors: the panel still opens, no log is written
         Game quiet = new Game();
