@@ -16,6 +16,7 @@ public class ColorPickerController : MonoBehaviour
     public Image imageValue;
 
     private Color32 activeColor;
+    private Image target;
 
     // Use this for initialization
     void Start()
@@ -58,12 +59,14 @@ public class ColorPickerController : MonoBehaviour
         });
 
         btnUse.onClick.AddListener(() => {
+            target.color = activeColor;
             panel.SetActive(false);
         });
     }
 
-    public void OpenColorPicker(Color32 c)
+    public void OpenColorPicker(Color32 c, Image target)
     {
+        this.target = target;
         panel.SetActive(true);
 
         // Assigning slider values fires the listeners above, which overwrite activeColor channel

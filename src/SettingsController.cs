@@ -99,16 +99,14 @@ public class SettingsController : MonoBehaviour {
             bufferValue.text = value.ToString();
         });
 
-        // The picker only receives the current colour; SaveSettings never writes colours back, so
-        // they are not saved from here.
         btnColorStandard.onClick.AddListener(() =>
         {
-            cpc.OpenColorPicker(colorStandard.color);
+            cpc.OpenColorPicker(colorStandard.color, colorStandard);
         });
 
         btnColorSpeedChanger.onClick.AddListener(() =>
         {
-            cpc.OpenColorPicker(colorSpeedChanger.color);
+            cpc.OpenColorPicker(colorSpeedChanger.color, colorSpeedChanger);
         });
 
     }
@@ -127,8 +125,7 @@ public class SettingsController : MonoBehaviour {
     /// </summary>
     void SaveSettings()
     {
-        // Starts from the current config so fields this screen does not edit, such as the colours,
-        // are kept.
+        // Starts from the current config so fields this screen does not edit are kept.
         var cfg = Config.GetConfig();
         cfg.standardBoost = standartBoost.value;
         cfg.standardBufferSize = boosterBufferWidth.value;
@@ -138,6 +135,8 @@ public class SettingsController : MonoBehaviour {
         cfg.animationCameraOn = animationCamera.isOn;
         cfg.showBuffer = showBuffer.isOn;
         cfg.logErrors = logErrors.isOn;
+        cfg.colorNormal = colorStandard.color;
+        cfg.colorSpeedChanger = colorSpeedChanger.color;
         Config.WriteConfig(cfg);
         uiController.SetUIState(UIController.UI_State.MainMenu);
     }

@@ -181,16 +181,19 @@ public class MenuTests
     {
         Game game = new Game();
         game.Run("click buttonSettings", "click btnColorSpeedChanger", "screen", "slider sliderB 0.5", "screen", "click btnUse",
-            "screen", "click btnColorStandard", "screen", "click btnAbort", "screen");
+            "screen", "click btnColorStandard", "screen", "slider sliderR 0.2", "click btnAbort", "screen", "click saveBtn", "click Ja");
         string[] s = game.Screens;
         Assert.Contains("slider sliderR = 1\n", s[0]);
         Assert.Contains("slider sliderG = 0.65", s[0]);
         Assert.Contains("image imageValue color (1, 0.65, 0, 1)", s[0]);
         Assert.Contains("image imageValue color (1, 0.65, 0.5, 1)", s[1]);
         Assert.DoesNotContain("imageValue", s[2]);
+        Assert.Contains("image colorSpeedChanger color (1, 0.65, 0.5, 1)", s[2]);
         Assert.Contains("image imageValue color (0.8, 0.8, 0.8, 1)", s[3]);
         Assert.DoesNotContain("imageValue", s[4]);
+        Assert.Contains("image colorStandard color (0.8, 0.8, 0.8, 1)", s[4]);
         Assert.Contains("button saveBtn", s[4]);
+        Assert.Contains("\"colorSpeedChanger\":{\"r\":1.0,\"g\":0.6509804,\"b\":0.498039216,\"a\":1.0}", ConfigFile(game));
     }
 
     [Fact]
