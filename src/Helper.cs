@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class Helper : MonoBehaviour {
@@ -106,9 +107,7 @@ public class Helper : MonoBehaviour {
         string returnString = string.Empty;
         foreach (Vector3 vec in vectorArray)
         {
-            // Uses the current culture for floats; a comma decimal separator would break the ','
-            // split in StringToVectorArray.
-            returnString += vec.x + "," + vec.y + "," + vec.z + "$";
+            returnString += vec.x.ToString(CultureInfo.InvariantCulture) + "," + vec.y.ToString(CultureInfo.InvariantCulture) + "," + vec.z.ToString(CultureInfo.InvariantCulture) + "$";
         }
         returnString = returnString.Remove(returnString.Length - 1);
         return returnString;
@@ -127,7 +126,7 @@ public class Helper : MonoBehaviour {
         foreach (string vector in splitString)
         {
             string[] coordinateString = vector.Split(',');
-            returnArray[i] = new Vector3(float.Parse(coordinateString[0]), float.Parse(coordinateString[1]), float.Parse(coordinateString[2]));
+            returnArray[i] = new Vector3(float.Parse(coordinateString[0], CultureInfo.InvariantCulture), float.Parse(coordinateString[1], CultureInfo.InvariantCulture), float.Parse(coordinateString[2], CultureInfo.InvariantCulture));
             i++;
         }
         return returnArray;

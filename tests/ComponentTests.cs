@@ -1,9 +1,12 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The two jobs no screen reaches: run in this process through the engine stand-in.</summary>
+/// <summary>The two jobs no screen reaches, and the vector strings under a German culture: run in this process through
+/// the engine stand-in.</summary>
 public class ComponentTests
 {
     [Fact]
@@ -45,6 +48,25 @@ public class ComponentTests
             Assert.Equal("Klick", back.name);
             Assert.Equal(new[] { 3, 2, 44100 }, new[] { back.samples, back.channels, back.frequency });
             Assert.Equal(new float[] { 0.1f, -0.2f, 0.3f, -0.4f, 0.5f, -0.6f }, samples);
+        }
+    }
+
+    [Fact]
+    public void VectorStringsReadBackUnderAGermanCulture()
+    {
+        CultureInfo before = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Helper helper = new GameObject("Helper").AddComponent<Helper>();
+            string s = helper.VectorArrayToString(new[] { new Vector3(10.05f, 50.6f, 5), new Vector3(-1.5f, 0, 2.25f) });
+            Assert.Equal("10.05,50.6,5$-1.5,0,2.25", s);
+            Vector3[] back = helper.StringToVectorArray(s);
+            Assert.True(back[0].Equals(new Vector3(10.05f, 50.6f, 5)) && back[1].Equals(new Vector3(-1.5f, 0, 2.25f)));
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = before;
         }
     }
 }
