@@ -69,14 +69,13 @@ public class ConnectorController : MonoBehaviour
         {
             if (placedGameObjects != null && placedGameObjects.Count > 1)
             {
-                // Each slider step adds or removes a single piece, which assumes the value moves
-                // by one at a time.
-                if (currentPieces > value)
+                // A slider may jump by more than one: pieces are added or removed until they match.
+                for (; currentPieces > value; currentPieces--)
                 {
                     positioningController.DeleteObject(placedGameObjects[placedGameObjects.Count - 1]);
                     placedGameObjects.RemoveAt(placedGameObjects.Count - 1);
                 }
-                else
+                for (; currentPieces < value; currentPieces++)
                 {
                     placedGameObjects.Add(positioningController.PositioningNewObject(middlePiece));
                 }

@@ -95,18 +95,28 @@ public class PlaygroundTests
     {
         Game game = new Game();
         game.Run("click buttonNew", "click Spezialteile", "click Weiche", "click Winkelelement", "clickobj Interface_3",
-            "slider picesSlider 2", "slider picesSlider 1", "screen", "key Escape", "screen");
+            "slider picesSlider 2", "slider picesSlider 1", "screen", "slider picesSlider 4", "screen", "slider picesSlider 2", "screen",
+            "key Escape", "screen");
         string[] s = game.Screens;
         // a marker click does not change the selection while the angle element is built
         Assert.Contains(Unselected, Obj(s[0], "Interface_3"));
         Assert.NotNull(Obj(s[0], "normal Strecke_3"));
         Assert.Null(Game.Object(s[0], "normal Strecke_4"));
         Assert.Contains("text picesValue: 1 Zwischenstück(e)", s[0]);
-        Assert.Null(Game.Object(s[1], "Kupplung_2"));
-        Assert.Null(Game.Object(s[1], "normal Strecke_3"));
-        Assert.DoesNotContain("angleSlider", s[1]);
-        Assert.Contains("at (18.1, 50.6, 5) rot (0, 180, 0) " + Selected, s[1]);
-        Assert.Equal(2, Markers(s[1]));
+        // a jump of the slider adds or removes pieces until they match, end to end
+        Assert.Contains("text picesValue: 4 Zwischenstück(e)", s[1]);
+        Assert.Equal(new[] { 23.05f, 31.05f, 39.05f, 47.05f },
+            new[] { "normal Strecke_3", "normal Strecke_5", "normal Strecke_6", "normal Strecke_7" }.Select(n => Pos(Obj(s[1], n))[0]));
+        Assert.Contains("text picesValue: 2 Zwischenstück(e)", s[2]);
+        Assert.NotNull(Obj(s[2], "normal Strecke_5"));
+        Assert.Null(Game.Object(s[2], "normal Strecke_6"));
+        Assert.Null(Game.Object(s[2], "normal Strecke_7"));
+        Assert.Null(Game.Object(s[3], "Kupplung_2"));
+        Assert.Null(Game.Object(s[3], "normal Strecke_3"));
+        Assert.Null(Game.Object(s[3], "normal Strecke_5"));
+        Assert.DoesNotContain("angleSlider", s[3]);
+        Assert.Contains("at (18.1, 50.6, 5) rot (0, 180, 0) " + Selected, s[3]);
+        Assert.Equal(2, Markers(s[3]));
     }
 
     [Fact]
