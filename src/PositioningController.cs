@@ -463,6 +463,7 @@ public class PositioningController : MonoBehaviour
         speedSliderPanel.SetActive(false);
 
         selectedObject = null;
+        movingObjectFreeInterfaceIndexes = null;
         uiController.SetUIState(UIController.UI_State.Positioning);
         gizmoController.SetGizmosInactive();
     }
@@ -488,14 +489,11 @@ public class PositioningController : MonoBehaviour
         }
         else
         {
-            // Free interfaces are redrawn only if the position changed; a pure rotation is reset
-            // without redrawing.
-            if (selectedObject.transform.position != lastPosition)
-            {
-                selectedObject.transform.position = lastPosition;
-                RedrawFreeInterface(selectedObject);
-            }
+            // Free interfaces are redrawn after a confirmed move, moved or not; the index list is
+            // cleared when the editor closes, so no other part's list is redrawn.
+            selectedObject.transform.position = lastPosition;
             selectedObject.transform.rotation = lastRotation;
+            RedrawFreeInterface(selectedObject);
             CloseEditorMenu();
         }
     }

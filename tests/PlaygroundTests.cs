@@ -209,7 +209,7 @@ public class PlaygroundTests
         game.Run("click buttonNew", "click normal Strecke", "click normal Strecke", "clickobj normal Strecke_2",
             "click Verschieben", "click Ja", "screen", "drag normal Strecke_2 100 0", "click Positionieren", "screen",
             "clickobj normal Strecke_2", "click Verschieben", "click Ja", "drag normal Strecke_2 0 80", "screen",
-            "click Abbrechen", "screen");
+            "click Abbrechen", "screen", "clickobj normal Strecke_2", "click Verschieben", "click Ja", "click Abbrechen", "screen");
         string[] s = game.Screens;
         Assert.Contains("button positioningButton \"Positionieren\"", s[0]);
         Assert.Contains("button abortButton \"Abbrechen\"", s[0]);
@@ -224,6 +224,11 @@ public class PlaygroundTests
         Assert.Equal(moved, Pos(Obj(s[3], "normal Strecke_2")));
         Assert.DoesNotContain("outlined", s[3]);
         Assert.Contains("button startAnimation", s[3]);
+        // an abort without a drag keeps the part's free markers
+        Func<string, float[][]> markers = screen => screen.Split('\n').Where(l => l.StartsWith("object Interface_")).Select(Pos).ToArray();
+        Assert.Equal(moved, Pos(Obj(s[4], "normal Strecke_2")));
+        Assert.Equal(2, Markers(s[4]));
+        Assert.Equal(markers(s[3]), markers(s[4]));
     }
 
     [Fact]
