@@ -20,15 +20,15 @@ public class AddBend : MonoBehaviour {
 		{
 			this.gameObject.AddComponent(typeof(BoxCollider));
 			// We scale because of the parents (opera glasses).
-            bendDeformer.GetComponent<Bend>().length = this.gameObject.GetComponent<Collider>().bounds.max.y/ this.gameObject.transform.localScale.y;
+            bendDeformer.GetComponent<Bend>().length = this.gameObject.GetComponent<Collider>().bounds.size.y/ this.gameObject.transform.localScale.y;
 			// The temporary BoxCollider exists only to read bounds, so it is removed right after;
-			// bounds.max.y is a world-space value, dividing by localScale.y gives length.
+			// bounds.size.y is the world-space height, dividing by localScale.y gives length.
 			Destroy(this.gameObject.GetComponent<BoxCollider>());
 		}
 		else
 		{
 			// We scale because of the parents (opera glasses).
-           bendDeformer.GetComponent<Bend>().length = this.gameObject.GetComponent<Collider>().bounds.max.y/ this.gameObject.transform.localScale.y;
+           bendDeformer.GetComponent<Bend>().length = this.gameObject.GetComponent<Collider>().bounds.size.y/ this.gameObject.transform.localScale.y;
 		}
 
 

@@ -23,9 +23,10 @@ public class ComponentTests
 
         Bend bend = withCollider.transform.Find("MyBend").GetComponent<Bend>();
         Assert.Same(withCollider, bend.moves[0]);
-        Assert.Equal(0.5f, bend.length, 4);
+        Assert.Equal(1f, bend.length, 4);
+        // placed above the origin: the object's height, not its top in world space
         Bend other = meshOnly.transform.Find("MyBend").GetComponent<Bend>();
-        Assert.Equal(3.5f, other.length, 4);
+        Assert.Equal(1f, other.length, 4);
         Assert.Null(meshOnly.GetComponent<Collider>());
     }
 
