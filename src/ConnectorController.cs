@@ -67,7 +67,8 @@ public class ConnectorController : MonoBehaviour
 
         picesSlider.onValueChanged.AddListener((value) =>
         {
-            if (placedGameObjects != null && placedGameObjects.Count > 1)
+            // Count 1 is the connector alone (0 pieces), from where pieces are added again.
+            if (placedGameObjects != null && placedGameObjects.Count > 0)
             {
                 // A slider may jump by more than one: pieces are added or removed until they match.
                 for (; currentPieces > value; currentPieces--)
@@ -187,10 +188,10 @@ public class ConnectorController : MonoBehaviour
         ReplaceChangedInterface(connectorComponent, c);
 
         // Pieces are placed only after the deform, so they attach to the interface of the bent
-        // connector.
+        // connector; only missing ones, so a second deform begun in the same frame adds none.
         if (currentPieces != 0)
         {
-            for (int i = 0; i < currentPieces; i++)
+            for (int i = placedGameObjects.Count - 1; i < currentPieces; i++)
             {
                 placedGameObjects.Add(positioningController.PositioningNewObject(middlePiece));
             }
@@ -200,8 +201,9 @@ public class ConnectorController : MonoBehaviour
     public void CreateAngleElement(GameObject go)
     {
         // Set first so the slider listeners see no change in piece count and do not act on the
-        // previous list.
+        // previous list; the new connector starts unbent, whatever the last one's angle was.
         currentPieces = 1;
+        currentAngle = 0;
         angleSlider.value = 0;
         picesSlider.value = 1;
 
