@@ -437,6 +437,9 @@ public class SaveLoadController : MonoBehaviour
     {
         try
         {
+            // A load that stopped inside a connector pair leaves no open pair for this one.
+            connectorLoaded = false;
+
             // Maps library part names to their templates; a duplicate part name makes Add throw
             // and the whole load is abandoned.
             GameObject lib = GameObject.Find("Library");
@@ -515,7 +518,7 @@ public class SaveLoadController : MonoBehaviour
                             }
                             else
                             {
-                                connectorLoadedObjects.Add(addedObject);
+                                // The closing object is already in the list (added above).
                                 foreach (GameObject item in connectorLoadedObjects)
                                 {
                                     item.GetComponent<ComponentScript>().allObjectsOfConnector = connectorLoadedObjects.ToArray();

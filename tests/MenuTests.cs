@@ -122,7 +122,9 @@ public class MenuTests
             "click buttonOpenMenu", "click buttonSave", "input saveInput bahn", "click save", "click buttonNew", "screen",
             "click buttonOpenMenu", "click buttonLoad", "click load", "screen", "clickobj V-Wandler_2", "screen", "click abortButton",
             "clickobj normal Strecke_5", "screen", "click abortButton",
-            "clickobj normal Strecke_7", "click deleteButton", "click buttonConfirm", "screen", "click normal Strecke", "screen");
+            "clickobj normal Strecke_7", "click deleteButton", "click buttonConfirm", "screen", "click normal Strecke", "screen",
+            "clickobj normal Strecke_8", "click deleteButton", "click buttonConfirm", "clickobj normal Strecke_5", "click deleteButton",
+            "click buttonConfirm", "screen");
         string[] s = game.Screens;
         Assert.Equal("object Interface_0 at (11.05, 50.6, 5) rot (0, 90, 0) color (0, 1, 0, 1)", Objects(s[1]));
         Assert.Equal(Objects(s[0]), Objects(s[2]));
@@ -136,6 +138,8 @@ public class MenuTests
         Assert.StartsWith("object Interface_23 at (34.97, 50.6, -1.99)", Game.Object(s[5], "Interface_23"));
         Assert.StartsWith("object normal Strecke_8 at (38.92, 50.6, -1.99) rot (0, 0, 90)", Game.Object(s[6], "normal Strecke_8"));
         Assert.DoesNotContain("error:", s[6]);
+        // each part of the loaded group is deleted once, so the freed face is the next marker number
+        Assert.StartsWith("object Interface_33 at (26.1, 50.6, 5)", Game.Object(s[7], "Interface_33"));
     }
 
     [Fact]
