@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,8 @@ public class ColliderScript : MonoBehaviour
 {
     private Color storedColor;
     private int collisionCounter;
+    // The colliders whose entry was counted; only their exits count down.
+    private List<Collider> counted = new List<Collider>();
     private UIController uiController;
     private ConnectorController connectorController;
 
@@ -26,9 +29,9 @@ public class ColliderScript : MonoBehaviour
         Debug.Log("- " +gameObject.name + "->" + other.gameObject.name);
         if (other.gameObject.CompareTag("Ball")) return;
 
-        // Exits are not filtered like entries, so this guard keeps the count from going below zero
-        // for ignored overlaps or after ResetCollider.
-        if(collisionCounter == 0)
+        // Only an exit of a counted entry counts down, not one of an ignored overlap, nor one
+        // after ResetCollider.
+        if(!counted.Remove(other))
         {
             return;
         }
@@ -107,6 +110,7 @@ public class ColliderScript : MonoBehaviour
                 }
             }
         }
+        counted.Add(other);
         collisionCounter++;
         uiController.IncrementCollisonCounter();
         gameObject.GetComponent<Renderer>().material.color = Color.red;
@@ -119,6 +123,7 @@ public class ColliderScript : MonoBehaviour
     public void ResetCollider()
     {
         collisionCounter = 0;
+        counted.Clear();
         gameObject.GetComponent<Renderer>().material.color = storedColor;
     }
 }

@@ -207,7 +207,8 @@ public class PositioningController : MonoBehaviour
                 }                
             }
 
-            if (Input.GetKeyDown(KeyCode.Delete))
+            // Only where the delete button is offered, as with a click on it.
+            if (Input.GetKeyDown(KeyCode.Delete) && deleteButton.activeSelf)
             {
                 deleteButton.GetComponent<Button>().onClick.Invoke();
             }

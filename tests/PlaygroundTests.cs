@@ -71,7 +71,8 @@ public class PlaygroundTests
     {
         Game game = new Game();
         game.Run("click buttonNew", "click Spezialteile", "click Winkelelement", "screen", "slider angleSlider 45",
-            "slider picesSlider 2", "click Fertig", "screen", "clickobj normal Strecke_4", "screen");
+            "slider picesSlider 2", "click Fertig", "screen", "clickobj normal Strecke_4", "screen", "click abortButton",
+            "click Winkelelement", "click Fertig", "screen");
         string[] s = game.Screens;
         Assert.Contains("slider angleSlider = 0", s[0]);
         Assert.Contains("at (10.05, 50, 4)", Obj(s[0], "Kupplung_1"));
@@ -88,6 +89,8 @@ public class PlaygroundTests
         foreach (string part in new[] { "Kupplung_1", "normal Strecke_3", "normal Strecke_4", "Kupplung_5" })
             Assert.EndsWith("outlined", Obj(s[2], part));
         Assert.Contains("text angleValue: Winkel: 45 Grad", s[2]);
+        // the next element, its angle left at 0, runs on straight: its end connector is not bent by the last angle
+        Assert.Contains("at (34.63, 50.6, -7.65) rot (0, 0, 0) " + Selected, Obj(s[3], "Interface_25"));
     }
 
     [Fact]
@@ -96,7 +99,7 @@ public class PlaygroundTests
         Game game = new Game();
         game.Run("click buttonNew", "click Spezialteile", "click Weiche", "click Winkelelement", "clickobj Interface_3",
             "slider picesSlider 2", "slider picesSlider 1", "screen", "slider picesSlider 4", "screen", "slider picesSlider 2", "screen",
-            "key Escape", "screen");
+            "slider picesSlider 0", "slider picesSlider 1", "screen", "key Escape", "screen");
         string[] s = game.Screens;
         // a marker click does not change the selection while the angle element is built
         Assert.Contains(Unselected, Obj(s[0], "Interface_3"));
@@ -111,12 +114,15 @@ public class PlaygroundTests
         Assert.NotNull(Obj(s[2], "normal Strecke_5"));
         Assert.Null(Game.Object(s[2], "normal Strecke_6"));
         Assert.Null(Game.Object(s[2], "normal Strecke_7"));
-        Assert.Null(Game.Object(s[3], "Kupplung_2"));
-        Assert.Null(Game.Object(s[3], "normal Strecke_3"));
+        // from 0 pieces, the connector alone, a piece is added again
         Assert.Null(Game.Object(s[3], "normal Strecke_5"));
-        Assert.DoesNotContain("angleSlider", s[3]);
-        Assert.Contains("at (18.1, 50.6, 5) rot (0, 180, 0) " + Selected, s[3]);
-        Assert.Equal(2, Markers(s[3]));
+        Assert.Equal(23.05f, Pos(Obj(s[3], "normal Strecke_8"))[0]);
+        Assert.Null(Game.Object(s[4], "Kupplung_2"));
+        Assert.Null(Game.Object(s[4], "normal Strecke_3"));
+        Assert.Null(Game.Object(s[4], "normal Strecke_8"));
+        Assert.DoesNotContain("angleSlider", s[4]);
+        Assert.Contains("at (18.1, 50.6, 5) rot (0, 180, 0) " + Selected, s[4]);
+        Assert.Equal(2, Markers(s[4]));
     }
 
     [Fact]
@@ -146,12 +152,13 @@ public class PlaygroundTests
     {
         Game game = new Game();
         game.Run("click buttonNew", "click normal Strecke", "click Spezialteile", "click Winkelelement",
-            "slider angleSlider 45", "click Fertig", "clickobj normal Strecke_1", "screen", "key Escape", "screen",
+            "slider angleSlider 45", "click Fertig", "clickobj normal Strecke_1", "key Delete", "screen", "key Escape", "screen",
             "clickobj Kupplung_5", "key Delete", "click Nein", "screen", "key Delete", "click Ja", "screen");
         string[] s = game.Screens;
         // between the start and the connector: two neighbours, so no delete
         Assert.EndsWith("outlined", Obj(s[0], "normal Strecke_1"));
         Assert.DoesNotContain("deleteButton", s[0]);
+        Assert.DoesNotContain("textPanel", s[0]);
         Assert.DoesNotContain("outlined", s[1]);
         Assert.DoesNotContain("abortButton", s[1]);
         Assert.NotNull(Obj(s[2], "Kupplung_2"));
@@ -249,5 +256,21 @@ public class PlaygroundTests
         Assert.DoesNotContain("collisionDeleteButton", s[1]);
         Assert.Contains("at (18.1, 50.6, 5) rot (0, 180, 0) " + Selected, s[1]);
         Assert.Equal(3, Markers(s[1]));
+    }
+
+    [Fact]
+    public void MovedPartStaysRedWhileItOverlapsAfterLeavingAnIgnoredMarker()
+    {
+        Game game = new Game();
+        game.Run("click buttonNew", "click Spezialteile", "click Weiche", "clickobj Interface_3", "click Standartteile",
+            "click normal Strecke", "clickobj Interface_5", "click normal Strecke", "key Alpha5", "clickobj normal Strecke_3",
+            "click Verschieben", "click Ja", "drag normal Strecke_3 0 20", "drag normal Strecke_3 -40 0", "drag normal Strecke_3 40 0",
+            "frames 1", "screen", "drag normal Strecke_3 0 -20", "frames 1", "screen");
+        string[] s = game.Screens;
+        // onto the straight part beside it, over its marker and back off the marker: still overlapping
+        Assert.Contains("at (22.05, 50.6, 3.04) rot (0, 0, 90) " + Red, Obj(s[0], "normal Strecke_3"));
+        Assert.DoesNotContain("positioningButton", s[0]);
+        Assert.DoesNotContain(Red, Obj(s[1], "normal Strecke_3"));
+        Assert.Contains("button positioningButton \"Positionieren\"", s[1]);
     }
 }
