@@ -44,8 +44,11 @@ public class ConfirmDialogController : MonoBehaviour
     public void OpenDialog(string t, ConfirmAction yesAction, ConfirmAction noAction, bool abortOption = false)
     {
         textPanel.text = t;
-        // Listeners accumulate on every call; the closures reset their own captured actions to
-        // no-ops so earlier dialogs' listeners do nothing on later clicks.
+        // Only this dialog's listeners: a dialog opened again before an answer runs its actions
+        // once. The closures also reset their own captured actions to no-ops after a click.
+        buttonAbort.onClick.RemoveAllListeners();
+        buttonConfirm.onClick.RemoveAllListeners();
+        abortButton.onClick.RemoveAllListeners();
         buttonAbort.onClick.AddListener(() =>
         {
             noAction();

@@ -141,8 +141,7 @@ using UnityEngine.UI;
         public static void OpenDialog(string t)
         {
             ErrorText.text = "Es ist ein Fehler aufgetreten. Starten Sie bitte die Applikation neu und wenden Sie sich mit der Fehlermeldung an einen Entwickler: \n \n" + t;
-            // Adds another listener on every call, so OK accumulates handlers; all of them only
-            // hide the panel.
+            buttonOk.onClick.RemoveAllListeners();
             buttonOk.onClick.AddListener(() =>
             {
                 ErrorPanel.SetActive(false);

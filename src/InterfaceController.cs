@@ -81,8 +81,9 @@ public class InterfaceController : MonoBehaviour {
         selectedInterface = startingPoints;
         selectedInterfaceName = freeInterface.name;
 
-        // Looked up by name, so the instantiated object must already carry the name set above.
-        GameObject newInterface = GameObject.Find(selectedInterfaceName);
+        // The instantiated object itself: a search by name could find an old "Interface_0" that
+        // is destroyed only at the end of the frame.
+        GameObject newInterface = freeInterface;
         FreeInterfaceScript fis = newInterface.GetComponent<FreeInterfaceScript>();
         fis.ChangeSelected(true);
         fis.SetInterfaceSettings(startingPoints, selectedInterfaceName);

@@ -350,12 +350,12 @@ public class LibraryController : MonoBehaviour
     /// <summary>
     /// Strips the three-digit number with its underscore and the four-character extension, then
     /// turns underscores into spaces. For example "012_Kurve_45.obj" has 16 characters,
-    /// Substring(4, 8) gives "Kurve_45", and the result is "Kurve 45". Names shorter than 8
-    /// characters throw.
+    /// Substring(4, 8) gives "Kurve_45", and the result is "Kurve 45". A name shorter than 8
+    /// characters, refused for its number anyway, is kept as it is.
     /// </summary>
     private String GetObjectNameFromFilename(string filename)
     {
-        string objectName = filename.Substring(4, filename.Length - 8);
+        string objectName = filename.Length < 8 ? filename : filename.Substring(4, filename.Length - 8);
         objectName= objectName.Replace('_', ' ');
         return objectName;
     }
@@ -634,12 +634,11 @@ public class LibraryController : MonoBehaviour
         Mesh meshFilter = new Mesh();
 
         // load custom mesh
-        var fileStream = new FileStream(file, FileMode.Open);
-        var objData = OBJLoader.LoadOBJ(fileStream);
-        meshFilter.LoadOBJ(objData);
-        fileStream.Close();
-        fileStream = null;
-        objData = null;
+        using (var fileStream = new FileStream(file, FileMode.Open))
+        {
+            var objData = OBJLoader.LoadOBJ(fileStream);
+            meshFilter.LoadOBJ(objData);
+        }
         return meshFilter;
     }
 
@@ -1181,6 +1180,7 @@ public class LibraryController : MonoBehaviour
             ErrorText.text += error + "\n";
         }
 
+        buttonOk.onClick.RemoveAllListeners();
         buttonOk.onClick.AddListener(delegate ()
         {
             ErrorPanel.SetActive(false);

@@ -207,8 +207,8 @@ public class UIController : MonoBehaviour
         //then Destroy all interfaces
         try
         {
-            // Destroyed immediately, so the start marker set up below is the only "Interface_0"
-            // that SetupStartingPoint finds by name. FindGameObjectsWithTag also throws if the
+            // Destroyed immediately, so no old marker stays beside the start marker set up
+            // below. FindGameObjectsWithTag also throws if the
             // "Interface" tag is not defined, and that exception is the one logged below.
             GameObject[] interfaces = GameObject.FindGameObjectsWithTag("Interface");
             foreach (var i in interfaces)
