@@ -1,5 +1,5 @@
 // The host's part (what the Unity player does): sets the application paths, builds the scene, runs frames,
-// feeds typed input from standard input and prints the screen as text. No job logic lives here.
+// feeds typed input from standard input and prints the screen as text. No game logic lives here.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

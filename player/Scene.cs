@@ -1,5 +1,5 @@
 // The host's part (what Unity would load from the scene file): builds the scene in code and wires the scripts'
-// public fields. No job logic lives here.
+// public fields. No game logic lives here.
 using System.Collections.Generic;
 using RuntimeGizmos;
 using UnityEngine;

@@ -79,8 +79,7 @@ public class ComponentScript : MonoBehaviour {
 
                 Vector3[] allVectors = new Vector3[] { v0, v1, v2, v3, v4, v5 };
 
-                ComponentInterface interfaceHorizontal = new ComponentInterface(allVectors);
-                interfaces[i] = interfaceHorizontal;
+                interfaces[i] = new ComponentInterface(allVectors);
             }
         }
 
@@ -226,7 +225,7 @@ public class ComponentScript : MonoBehaviour {
         return libraryButtonObject;
     }
 
-    public void SetMeshFilters(Mesh[] m) {
+    public void SetSwitchMeshes(Mesh[] m) {
         this.switchMeshes = m;
     }
 

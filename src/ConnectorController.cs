@@ -121,16 +121,16 @@ public class ConnectorController : MonoBehaviour
     /// </summary>
     void FinishAction()
     {
-        GameObject newClipBoardObject = positioningController.PositioningNewObject(connector);
-        ComponentScript connectorScript = newClipBoardObject.GetComponent<ComponentScript>();
+        GameObject endConnector = positioningController.PositioningNewObject(connector);
+        ComponentScript connectorScript = endConnector.GetComponent<ComponentScript>();
         connectorScript.connectorAngle = -currentAngle;
 
         // deform connector
-        Bend connectorBendScript = newClipBoardObject.GetComponentInChildren<Bend>();
+        Bend connectorBendScript = endConnector.GetComponentInChildren<Bend>();
         connectorBendScript.curvature = CalculateCurvature(currentAngle);
-        connectorBendScript.moves[0] = newClipBoardObject;
+        connectorBendScript.moves[0] = endConnector;
         connectorBendScript.ProjectTargets();
-        StartCoroutine(EndConnectorDeform(connectorBendScript, newClipBoardObject, connectorScript));
+        StartCoroutine(EndConnectorDeform(connectorBendScript, endConnector, connectorScript));
     }
 
     IEnumerator EndConnectorDeform(Bend bendScript, GameObject endConnector, ComponentScript connectorComponent)

@@ -49,8 +49,8 @@ using UnityEngine.UI;
             GameObject UI = GameObject.Find("Playground_UI");
              ErrorPanel = UI.transform.Find("ErrorPanel").gameObject;
              ErrorText = ErrorPanel.transform.Find("ErrorText").GetComponent<Text>();
-            var BP = ErrorPanel.transform.Find("ButtonPanel").gameObject;
-             buttonOk = BP.transform.Find("ErrorOkButton").GetComponent<Button>();
+            var buttonPanel = ErrorPanel.transform.Find("ButtonPanel").gameObject;
+             buttonOk = buttonPanel.transform.Find("ErrorOkButton").GetComponent<Button>();
             if (Singleton != null)
             {
                 Debug.LogError("Multiple Dbg Singletons exist!");

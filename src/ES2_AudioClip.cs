@@ -27,7 +27,7 @@ public sealed class ES2_AudioClip : ES2Type {
 		int samples = 0;
 		int channels = 0;
 		int frequency = 0;
-		int count = (int) reader.reader.ReadByte ();
+		int count = reader.reader.ReadByte ();
 		// Each index reads one field in the order Write emits them. With a count below 5 the clip
 		// is never created and null is returned.
 		for (int index = 0; index < count; index++) {

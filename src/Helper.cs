@@ -28,13 +28,12 @@ public class Helper : MonoBehaviour {
      */
     public bool CheckPointInsideMesh(Plane plane, Vector3 testPoint, Vector3[] vertices)
     {
-        bool allPointsInFrontOfPlane = true;
         foreach (Vector3 v in vertices)
         {
             float distance = plane.GetDistanceToPoint(v);
             // The -0.05 tolerance lets vertices lie slightly behind the plane without counting as
             // behind it.
-            if (distance < -0.05f && allPointsInFrontOfPlane == true)
+            if (distance < -0.05f)
             {
                 return false;
             }

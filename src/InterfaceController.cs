@@ -83,8 +83,7 @@ public class InterfaceController : MonoBehaviour {
 
         // The instantiated object itself: a search by name could find an old "Interface_0" that
         // is destroyed only at the end of the frame.
-        GameObject newInterface = freeInterface;
-        FreeInterfaceScript fis = newInterface.GetComponent<FreeInterfaceScript>();
+        FreeInterfaceScript fis = freeInterface.GetComponent<FreeInterfaceScript>();
         fis.ChangeSelected(true);
         fis.SetInterfaceSettings(startingPoints, selectedInterfaceName);
     }

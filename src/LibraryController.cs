@@ -174,17 +174,17 @@ public class LibraryController : MonoBehaviour
 
         LibraryObjectClass loc = new LibraryObjectClass();
 
-        String[] filename = file.Name.Split('_');
+        String[] filenameParts = file.Name.Split('_');
 
         // check whether objectnumber is three digit number
-        if (!filename[0].All(char.IsDigit) || !(filename[0].Length == 3))
+        if (!filenameParts[0].All(char.IsDigit) || !(filenameParts[0].Length == 3))
         {
             error = true;
             errorString.Add("- Ungültige Objektnummer. Muss dreistellig und aus Nummern bestehen.");
         }
 
         // check whether Object number is digit
-        if (!int.TryParse(filename[0], out loc.objectNumber))
+        if (!int.TryParse(filenameParts[0], out loc.objectNumber))
         {
             error = true;
             errorString.Add("- Ungültige Objektnummer");
@@ -216,7 +216,7 @@ public class LibraryController : MonoBehaviour
         }
         // Null slots in the returned array are unused entries, so only non-null ones count toward
         // the minimum of two.
-        if (interfaceCounter < 2)
+        if (interfaceCounter < minNumberOfInterfaces)
         {
             error = true;
             errorString.Add("- Objekt hat weniger als 2 Schnittstellen");
@@ -387,13 +387,13 @@ public class LibraryController : MonoBehaviour
         GameObject go = new GameObject(loc.objectName);
 
         // mesh
-        Mesh meshFilter = CreateMeshFilterFromFile(fullPath);
+        Mesh mesh = CreateMeshFromFile(fullPath);
 
         MeshRenderer renderer = go.AddComponent<MeshRenderer>();
         renderer.material = new Material(Shader.Find("Diffuse"));
 
         MeshFilter filter = go.AddComponent<MeshFilter>();
-        filter.sharedMesh = meshFilter;
+        filter.sharedMesh = mesh;
 
         ComponentScript componentScript = go.AddComponent<ComponentScript>();
         componentScript.SetStandard(true);
@@ -453,13 +453,13 @@ public class LibraryController : MonoBehaviour
         GameObject go = new GameObject(library.speedChanger.objectName);
 
         // mesh
-        Mesh meshFilter = CreateMeshFilterFromFile(fullPath);
+        Mesh mesh = CreateMeshFromFile(fullPath);
 
         MeshRenderer renderer = go.AddComponent<MeshRenderer>();
         renderer.material = new Material(Shader.Find("Diffuse"));
 
         MeshFilter filter = go.AddComponent<MeshFilter>();
-        filter.sharedMesh = meshFilter;
+        filter.sharedMesh = mesh;
 
         ComponentScript componentScript = go.AddComponent<ComponentScript>();
         componentScript.SetSpeedChanger(true);
@@ -516,21 +516,21 @@ public class LibraryController : MonoBehaviour
         GameObject go = new GameObject("Weiche");
 
         // mesh
-        Mesh meshFilterStandard = CreateMeshFilterFromFile(fileNameLeft);
-        Mesh meshFilterSpecial = CreateMeshFilterFromFile(fileNameRight);
+        Mesh meshLeft = CreateMeshFromFile(fileNameLeft);
+        Mesh meshRight = CreateMeshFromFile(fileNameRight);
 
         MeshRenderer renderer = go.AddComponent<MeshRenderer>();
         renderer.material = new Material(Shader.Find("Diffuse"));
 
         MeshFilter filter = go.AddComponent<MeshFilter>();
-        filter.sharedMesh = meshFilterStandard;
+        filter.sharedMesh = meshLeft;
 
         ComponentScript componentScript = go.AddComponent<ComponentScript>();
         componentScript.SetSpeedChanger(false);
         componentScript.SetStandard(false);
         componentScript.SetSpecial(true);
         componentScript.SetFileName(Path.GetFileName(fileNameLeft));
-        componentScript.SetMeshFilters(new Mesh[] { meshFilterStandard, meshFilterSpecial });
+        componentScript.SetSwitchMeshes(new Mesh[] { meshLeft, meshRight });
         componentScript.objectNumber = library.switchLeft.objectNumber;
 
         AddRigidBody(go);
@@ -575,7 +575,7 @@ public class LibraryController : MonoBehaviour
         GameObject go = new GameObject(objectName);
 
         // mesh
-        Mesh mesh = CreateMeshFilterFromFile(fullPath);
+        Mesh mesh = CreateMeshFromFile(fullPath);
         go.SetActive(false);
         MeshRenderer renderer = go.AddComponent<MeshRenderer>();
         renderer.material = new Material(Shader.Find("Diffuse"));
@@ -628,18 +628,18 @@ public class LibraryController : MonoBehaviour
     /// <summary>
     /// Reads an OBJ file into a new mesh. The stream is closed after parsing.
     /// </summary>
-    private Mesh CreateMeshFilterFromFile(string file)
+    private Mesh CreateMeshFromFile(string file)
     {
         // mesh
-        Mesh meshFilter = new Mesh();
+        Mesh mesh = new Mesh();
 
         // load custom mesh
         using (var fileStream = new FileStream(file, FileMode.Open))
         {
             var objData = OBJLoader.LoadOBJ(fileStream);
-            meshFilter.LoadOBJ(objData);
+            mesh.LoadOBJ(objData);
         }
-        return meshFilter;
+        return mesh;
     }
 
     private void AddRigidBody(GameObject obj)
@@ -859,7 +859,7 @@ public class LibraryController : MonoBehaviour
     internal void CreateLibraryButton(Transform transformOfObject)
     {
 
-        Sprite sprites = new Sprite();
+        Sprite sprite;
 
         //check if loaded object is a hiden collider, if yes dont show button
         if (!transformOfObject.gameObject.name.Contains(".obj"))
@@ -871,15 +871,15 @@ public class LibraryController : MonoBehaviour
             if (File.Exists(Config.IMPORT_PATH + "/" + Path.GetFileNameWithoutExtension(transformOfObject.gameObject.GetComponent<ComponentScript>().GetFileName()) + ".png"))
             {
                 Texture2D LoadedTexture = LoadTexture(Config.IMPORT_PATH + "/" + Path.GetFileNameWithoutExtension(transformOfObject.gameObject.GetComponent<ComponentScript>().GetFileName()) + ".png");
-                sprites = Sprite.Create(LoadedTexture, new Rect(0.0f, 0.0f, LoadedTexture.width, LoadedTexture.height), new Vector2(0, 0), pixelsPerUnit);
-                libraryButtonTemp.GetComponentInChildren<Image>().sprite = sprites;
+                sprite = Sprite.Create(LoadedTexture, new Rect(0.0f, 0.0f, LoadedTexture.width, LoadedTexture.height), new Vector2(0, 0), pixelsPerUnit);
+                libraryButtonTemp.GetComponentInChildren<Image>().sprite = sprite;
                 libraryButtonTemp.GetComponentInChildren<Text>().text = "";
             }
             else if (File.Exists(Config.IMPORT_PATH + "/" + Path.GetFileNameWithoutExtension(transformOfObject.gameObject.GetComponent<ComponentScript>().GetFileName()) + ".jpg"))
             {
                 Texture2D LoadedTexture = LoadTexture(Config.IMPORT_PATH + "/" + Path.GetFileNameWithoutExtension(transformOfObject.gameObject.GetComponent<ComponentScript>().GetFileName()) + ".jpg");
-                sprites = Sprite.Create(LoadedTexture, new Rect(0.0f, 0.0f, LoadedTexture.width, LoadedTexture.height), new Vector2(0, 0), pixelsPerUnit);
-                libraryButtonTemp.GetComponentInChildren<Image>().sprite = sprites;
+                sprite = Sprite.Create(LoadedTexture, new Rect(0.0f, 0.0f, LoadedTexture.width, LoadedTexture.height), new Vector2(0, 0), pixelsPerUnit);
+                libraryButtonTemp.GetComponentInChildren<Image>().sprite = sprite;
                 libraryButtonTemp.GetComponentInChildren<Text>().text = "";
             }
             else
@@ -923,11 +923,10 @@ public class LibraryController : MonoBehaviour
     /// if the whole mesh lies on one side of its plane, which means it is an outer face. Any
     /// exception is logged and the interfaces found so far are returned.
     /// </summary>
-    public ComponentInterface[] FindInterfaces(Mesh _mesh, GameObject go)
+    public ComponentInterface[] FindInterfaces(Mesh mesh, GameObject go)
     {
         ComponentScript componentScript = go.GetComponent<ComponentScript>();
 
-        Mesh mesh = _mesh;
         try
         {
             //Vertices und Triangles ausgeben 
@@ -935,7 +934,6 @@ public class LibraryController : MonoBehaviour
             // Duplicate positions are removed first, because OBJ meshes repeat vertices per face
             // and every copy would otherwise produce the same edge pair again.
             Vector3[] vertices = DeleteMultipleVertices(unsortedvertices);
-            int count = vertices.Length;
 
             int[] triangles = mesh.triangles;
             Array.Sort(triangles);
@@ -1028,13 +1026,13 @@ public class LibraryController : MonoBehaviour
                 {
 
                     // Find indexes of interface-points
-                    string[] indexStuff = indices[counter3].Split(',');
+                    string[] cornerIndices = indices[counter3].Split(',');
 
                     // Create 3D coords for the points
-                    Vector3 vertice00 = vertices[Convert.ToInt32(indexStuff[0])];
-                    Vector3 vertice01 = vertices[Convert.ToInt32(indexStuff[1])];
-                    Vector3 vertice10 = vertices[Convert.ToInt32(indexStuff[2])];
-                    Vector3 vertice11 = vertices[Convert.ToInt32(indexStuff[3])];
+                    Vector3 vertice00 = vertices[Convert.ToInt32(cornerIndices[0])];
+                    Vector3 vertice01 = vertices[Convert.ToInt32(cornerIndices[1])];
+                    Vector3 vertice10 = vertices[Convert.ToInt32(cornerIndices[2])];
+                    Vector3 vertice11 = vertices[Convert.ToInt32(cornerIndices[3])];
 
                     // The average of the four corners is the centre of the rectangle, for example
                     // (0,0,0),(20,0,0),(0,12,0),(20,12,0) gives (10,6,0).

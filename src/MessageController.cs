@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System.Timers;
-using System.Threading;
 
 /// <summary>
 /// Writes status text to the "MessageField" object, looked up once when the class is first used;
@@ -24,6 +22,5 @@ public static class MessageController{
     }
 
     static Text messageField = GameObject.Find("MessageField").GetComponent<Text>();
-    static System.Timers.Timer timer1;
 
 }

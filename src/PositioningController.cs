@@ -78,7 +78,7 @@ public class PositioningController : MonoBehaviour
         menuController.SetSaved(false);
         selectedObject = Instantiate(obj);
         ComponentScript libraryBaseObject = obj.GetComponent<ComponentScript>();
-        ComponentScript componentScript = (ComponentScript)selectedObject.GetComponent<ComponentScript>();
+        ComponentScript componentScript = selectedObject.GetComponent<ComponentScript>();
         componentScript.CopyFromLibraryComponent(libraryBaseObject);       
         componentScript.InstantiateObject(obj.name, objectCounter);
         // Snapping runs while selectedObject still points to the new instance; it is cleared right
@@ -121,7 +121,7 @@ public class PositioningController : MonoBehaviour
         objectCounter++;
         selectedObject = Instantiate(libraryObject);
         ComponentScript libraryBaseObject = libraryObject.GetComponent<ComponentScript>();
-        ComponentScript componentScript = (ComponentScript)selectedObject.GetComponent<ComponentScript>();
+        ComponentScript componentScript = selectedObject.GetComponent<ComponentScript>();
         componentScript.CopyFromLibraryComponent(libraryBaseObject);
         componentScript.InstantiateObject(soc);
         if (componentScript.IsSpeedChanger() && Config.GetConfig().showBuffer)
@@ -288,9 +288,9 @@ public class PositioningController : MonoBehaviour
                 isMovingObject = true;
                 abortButton.GetComponentInChildren<Text>().text = "Abbrechen";
 
-                List<string> siebile = interfaceController.GetNameOfComponentInterfaces(selectedObject.name);
+                List<string> interfaceNames = interfaceController.GetNameOfComponentInterfaces(selectedObject.name);
 
-                foreach (var item in siebile)
+                foreach (var item in interfaceNames)
                 {
                     // Markers of this component are destroyed by name before it is moved, so stale
                     // free interfaces do not stay behind.
@@ -975,25 +975,25 @@ public class PositioningController : MonoBehaviour
         Vector3[] bestComponentInterface = null;
         int index = -1;
         Vector3[] bestSelectedInterface = null;
-        float lowestHeight = 0;
+        float lowestDistance = 0;
 
         for (int i = 0; i < componentInterfaces.Length; i++)
         {
             if (componentInterfaces[i] != null && !componentInterfaces[i].Used)
             {
                 Vector3 componentInterface = selectedObject.transform.TransformPoint(componentInterfaces[i].InterfaceVectors[4]);
-                float hight = Vector3.Distance(componentInterface, selectedInterface[4]);
+                float distance = Vector3.Distance(componentInterface, selectedInterface[4]);
 
-                if(hight >= 0.00f && hight <= threshhold)
+                if(distance >= 0.00f && distance <= threshhold)
                 {
                     if (bestComponentInterface != null && bestSelectedInterface != null)
                     {
-                        if (hight < lowestHeight)
+                        if (distance < lowestDistance)
                         {
                             bestSelectedInterface = selectedInterface;
                             bestComponentInterface = componentInterfaces[i].InterfaceVectors;
                             index = i;
-                            lowestHeight = hight;
+                            lowestDistance = distance;
                         }
 
                     } else
@@ -1001,7 +1001,7 @@ public class PositioningController : MonoBehaviour
                         bestSelectedInterface = selectedInterface;
                         bestComponentInterface = componentInterfaces[i].InterfaceVectors;
                         index = i;
-                        lowestHeight = hight;
+                        lowestDistance = distance;
                     }
                 }
             }

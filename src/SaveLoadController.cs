@@ -538,12 +538,12 @@ public class SaveLoadController : MonoBehaviour
 
                 var newInterfaces = new List<Tuple<Vector3[], string, string>>();
 
-                foreach (var item2 in playgroundInterfacesList)
+                foreach (var entry in playgroundInterfacesList)
                 {
                     // Each entry is "vectors;name;name" as built in SavePlaygroundObjects; a part
                     // containing ';' would shift the split.
-                    var par = item2.Split(';');
-                    newInterfaces.Add(positioningController.AddInterfaceObject(helper.StringToVectorArray(par[0]), par[1], par[2]));
+                    var parts = entry.Split(';');
+                    newInterfaces.Add(positioningController.AddInterfaceObject(helper.StringToVectorArray(parts[0]), parts[1], parts[2]));
                 }
 
                 interfaceController.interfaces = newInterfaces;
@@ -605,12 +605,12 @@ public class SaveLoadController : MonoBehaviour
 
         foreach (var item in interfaces)
         {
-            Vector3[] item1;
-            string item2, item3;
-            item.Unpack(out item1, out item2, out item3);
+            Vector3[] vectors;
+            string componentName, interfaceName;
+            item.Unpack(out vectors, out componentName, out interfaceName);
 
             // Joined with ';' so Load can split it back into three parts.
-            playgroundInterfacesList.Add(helper.VectorArrayToString(item1) + ";" + item2 + ";" + item3);
+            playgroundInterfacesList.Add(helper.VectorArrayToString(vectors) + ";" + componentName + ";" + interfaceName);
         }
 
         objectCounter = positioningController.objectCounter;

@@ -37,7 +37,7 @@ public class UIController : MonoBehaviour
     SaveLoadController saveLoadController;
     AnimationController animationController;
     ComponentPanelController componentPanelController;
-    InterfaceController playgroundInterfacesCoordinates;
+    InterfaceController interfaceController;
     LibraryController libraryController;
     HelpController helpController;
     SettingsController settingsController;
@@ -66,7 +66,7 @@ public class UIController : MonoBehaviour
         saveLoadController = gameObject.GetComponent<SaveLoadController>();
         animationController = gameObject.GetComponent<AnimationController>();
         componentPanelController = gameObject.GetComponent<ComponentPanelController>();
-        playgroundInterfacesCoordinates = gameObject.GetComponent<InterfaceController>();
+        interfaceController = gameObject.GetComponent<InterfaceController>();
         libraryController = gameObject.GetComponent<LibraryController>();
         helpController = gameObject.GetComponent<HelpController>();
         settingsController = gameObject.GetComponent<SettingsController>();
@@ -192,7 +192,6 @@ public class UIController : MonoBehaviour
             // the search by name no longer sees the old holder once the new one with the same name
             // is created.
             GameObject.DestroyImmediate(playgroundObject);
-            playgroundObject = null;
         }
         catch(Exception e) {
             Debug.LogError(e);
@@ -221,7 +220,7 @@ public class UIController : MonoBehaviour
         }
 
         //then setup starting point again, after the old interfaces are gone, so its marker stays
-        playgroundInterfacesCoordinates.SetupStartingPoint();
+        interfaceController.SetupStartingPoint();
     }
 
     /// <summary>

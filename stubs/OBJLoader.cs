@@ -1,4 +1,4 @@
-// Replacement of the OBJ loader plug-in, written from its caller (LibraryController.CreateMeshFilterFromFile):
+// Replacement of the OBJ loader plug-in, written from its caller (LibraryController.CreateMeshFromFile):
 // OBJLoader.LoadOBJ(Stream) parses the file, the Mesh extension LoadOBJ(data) fills a mesh with it.
 // Only "v" and "f" lines are used; every other line is ignored.
 using System;

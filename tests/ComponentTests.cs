@@ -5,7 +5,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The two jobs no screen reaches, and the vector strings under a German culture: run in this process through
+/// <summary>AddBend and ES2_AudioClip, which no screen reaches, and the vector strings under a German culture: run in this process through
 /// the engine stand-in.</summary>
 public class ComponentTests
 {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-/// <summary>Jobs 8 (cameras), 9 (animation), 14 (library management), 15 (import), 16 (export), 18 (library panel).</summary>
+/// <summary>Cameras, animation, library management, import, export and the library panel, through the player.</summary>
 public class LibraryTests
 {
     // A 1 x 1 PNG, the preview image beside a part.

@@ -4,7 +4,7 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Jobs 2, 10-13, 17, 19, 20 through the player: new run, save, load, settings, colour picker, help, error log
+/// Through the player: new run, save, load, settings, colour picker, help, error log
 /// and exit. Runs are saved to MarbleRun_Saves/ in the game's folder, the settings to StreamingAssets/config.json.
 /// </summary>
 public class MenuTests

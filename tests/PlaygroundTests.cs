@@ -5,7 +5,7 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Jobs 3-7 through the player: placing parts, choosing the free interface, the angle element, editing placed
+/// Through the player: placing parts, choosing the free interface, the angle element, editing placed
 /// parts and collisions. The start face is at x 10.05, y 50.6, z 5; straight parts are 8 long, the long one 12,
 /// the switch 8 with its outs at z 5 and z 2.
 /// </summary>
