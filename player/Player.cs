@@ -177,7 +177,7 @@ public static class Player
         return Camera.main.WorldToScreenPoint(c != null ? c.bounds.center : go.transform.position);
     }
 
-    private static string V(Vector3 v) { return string.Format("({0:0.##}, {1:0.##}, {2:0.##})", v.x, v.y, v.z); }
+    private static string VectorText(Vector3 v) { return string.Format("({0:0.##}, {1:0.##}, {2:0.##})", v.x, v.y, v.z); }
 
     /// <summary>The screen as text: visible controls, message, error panel, IMGUI buttons, camera, 3D objects.</summary>
     public static string Screen()
@@ -208,10 +208,10 @@ public static class Player
         }
         foreach (string label in GUI.drawn) s.AppendFormat("gui \"{0}\"\n", label);
         Camera main = Camera.main;
-        if (main != null) s.AppendFormat("camera {0} at {1}\n", main.name, V(main.transform.position));
+        if (main != null) s.AppendFormat("camera {0} at {1}\n", main.name, VectorText(main.transform.position));
         foreach (GameObject go in Engine.AllObjects().Where(g => g.activeInHierarchy && g.GetComponent<Renderer>() != null && !g.transform.IsChildOf(Scene.ui)))
         {
-            s.AppendFormat("object {0} at {1} rot {2} color {3}{4}\n", go.name, V(go.transform.position), V(go.transform.eulerAngles),
+            s.AppendFormat("object {0} at {1} rot {2} color {3}{4}\n", go.name, VectorText(go.transform.position), VectorText(go.transform.eulerAngles),
                 go.GetComponent<Renderer>().sharedMaterial == null ? "-" : ColorText(go.GetComponent<Renderer>().sharedMaterial.color),
                 go.GetComponent<cakeslice.Outline>() != null ? " outlined" : string.Empty);
         }
